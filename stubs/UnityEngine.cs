@@ -174,6 +174,20 @@ namespace UnityEngine
             return null;
         }
 
+        public T[] GetComponentsInChildren<T>() where T : class
+        {
+            var list = new List<T>();
+            if (activeInHierarchy)
+            {
+                foreach (Component c in components)
+                    if (c is T)
+                        list.Add(c as T);
+                foreach (Transform child in transform.children)
+                    list.AddRange(child.gameObject.GetComponentsInChildren<T>());
+            }
+            return list.ToArray();
+        }
+
         /// <summary>Awakes the behaviours below this object that have just become active.</summary>
         internal void Activate()
         {
