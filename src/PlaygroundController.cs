@@ -493,9 +493,10 @@ public class PlaygroundController : BaseController
                             LastOpenLevel += 1;
                         }
 
-                        // mlit is reused as scratch, so fields not beaten here keep whatever value
-                        // it last held.
-                        if (SCSelectLvl.Instance.LevelProgress[LevelChoice - 1].besttime > nsec)
+                        // The played level's entry starts from its saved values, so fields not
+                        // beaten here keep them; a level with no best time yet (0) takes this one.
+                        SCSelectLvl.Instance.mlit = SCSelectLvl.Instance.LevelProgress[LevelChoice - 1];
+                        if ((SCSelectLvl.Instance.mlit.besttime == 0) || (SCSelectLvl.Instance.mlit.besttime > nsec))
                             SCSelectLvl.Instance.mlit.besttime = nsec;
                         if (SCSelectLvl.Instance.LevelProgress[LevelChoice - 1].bestscore < CurrentScore)
                             SCSelectLvl.Instance.mlit.bestscore = CurrentScore;

@@ -86,4 +86,35 @@ public class GameTests : IDisposable
         foreach (GameObject target in LevelContainer.Instance.Bobj)
             Assert.False(target.transform.position.x >= 2.95f && target.transform.position.y >= 3.25f);
     }
+
+    [Fact]
+    public void AFirstFinishRecordsItsTimeAndASlowerReplayKeepsIt()
+    {
+        Open(0, 1);
+        FindAll();
+        int time = Saved(0)[0].besttime;
+        Assert.Equal((int)Pg.mycurrenttime, time);
+        Assert.True(time > 0);
+        Do("tap 0 -2", "wait 30");
+        FindAll();
+        Assert.Equal(time, Saved(0)[0].besttime);
+    }
+
+    [Fact]
+    public void ALowerReplayKeepsTheBestScoreAfterAnotherLevelsTally()
+    {
+        Open(0, 1);
+        FindAll();
+        int best = Pg.CurrentScore;
+        Do("tap 2 -2");
+        Assert.Contains("text Level: 2\n", Show());
+        Do("wait 70");
+        FindAll();
+        Do("tap -2 -2", "tap -4 2");
+        Assert.Contains("text Best: " + best + "\n", Show());
+        Do("wait 30");
+        FindAll();
+        Assert.True(Pg.CurrentScore < best);
+        Assert.Equal(best, Saved(0)[0].bestscore);
+    }
 }
