@@ -18,7 +18,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     public struct Vector3
@@ -71,7 +70,6 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition;
         internal static bool held, wasHeld;
-        public static bool GetMouseButton(int button) { return held; }
         public static bool GetMouseButtonDown(int button) { return held && !wasHeld; }
         public static bool GetMouseButtonUp(int button) { return !held && wasHeld; }
     }
@@ -90,9 +88,8 @@ namespace UnityEngine
         /// </summary>
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject go = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            GameObject clone = go.Clone(null, map);
+            GameObject clone = ((GameObject)original).Clone(null, map);
             foreach (Object o in map.Values)
                 if (o is Component)
                     for (Type t = o.GetType(); t != typeof(Component); t = t.BaseType)
@@ -114,17 +111,12 @@ namespace UnityEngine
             clone.transform.position = position;
             Engine.roots.Add(clone);
             clone.Activate();
-            return map[original];
+            return clone;
         }
 
         public static void Destroy(Object obj)
         {
-            GameObject go = obj as GameObject;
-            if (go == null)
-            {
-                ((Component)obj).gameObject.components.Remove((Component)obj);
-                return;
-            }
+            GameObject go = (GameObject)obj;
             if (go.transform.parent != null)
                 go.transform.parent.children.Remove(go.transform);
             Engine.roots.Remove(go);
@@ -228,7 +220,7 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 
-        internal virtual Component Copy()
+        internal Component Copy()
         {
             var c = (Component)MemberwiseClone();
             if (c is MonoBehaviour)
