@@ -39,18 +39,21 @@ public class GameManager : MonoBehaviour
 
     public void LayoutTransition(Scenes s)
     {
-        if (Controller(current) != null)
-            Controller(current).Release();
+        BaseController c = Controller(current);
+        if (c != null)
+            c.Release();
         layouts[(int)current].SetActive(false);
         current = s;
         layouts[(int)current].SetActive(true);
-        if (Controller(current) != null)
-            Controller(current).Init();
+        c = Controller(current);
+        if (c != null)
+            c.Init();
     }
 
     void Update()
     {
-        if (Controller(current) != null)
-            Controller(current).Process();
+        BaseController c = Controller(current);
+        if (c != null)
+            c.Process();
     }
 }
