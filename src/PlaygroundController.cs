@@ -352,7 +352,7 @@ public class PlaygroundController : BaseController
             for (int i = LastScore; i <= CurrentScore; i++)
             {
                 nstr = "" + i;
-                UpdSc(i, nstr);
+                UpdSc(i - LastScore, nstr);
             }
             LastScore = CurrentScore;
         }
@@ -585,7 +585,7 @@ public class PlaygroundController : BaseController
             if (index_chk < rnd)
             {
                 rx = UnityEngine.Random.Range(0, 2);
-                if ((rx == 1) || ((i - index_chk) <= rnd))
+                if ((rx == 1) || ((i - index_chk) >= 10 - rnd))
                 {
                     index_chk += 1;
                     objnewpos = Vector3.zero;

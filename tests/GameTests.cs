@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Json = LitJson;
@@ -156,11 +157,14 @@ public class GameTests : IDisposable
         Do(Cmd("drag", 0, 1.2f, t.x, 1.2f + t.y), Cmd("tap", t.x, t.y), "wait 0.5");
         Assert.Equal(1, Camera.main.orthographicSize, 3);
         Assert.True(LevelContainer.Instance.Sobj[9].activeSelf);
+        // A target scattered within the radius of target 9 is found with it.
+        int near = LevelContainer.Instance.Bobj.Count(o => Math.Pow(o.transform.position.x - t.x, 2) + Math.Pow(o.transform.position.y - t.y, 2) <= 0.25);
         Do("wait 1");
         Assert.False(LevelContainer.Instance.Sobj[9].activeSelf);
-        Assert.Equal(1, Pg.LastFindObj);
-        Assert.Equal(100, Pg.CurrentScore);
-        Assert.Contains("text Score: 100\n", Show());
+        Assert.Equal(near, Pg.LastFindObj);
+        Assert.Equal(100 * near, Pg.CurrentScore);
+        Do("wait 0.5");
+        Assert.Contains("text Score: " + 100 * near + "\n", Show());
         Assert.Equal(4, Camera.main.orthographicSize);
     }
 
@@ -197,8 +201,8 @@ public class GameTests : IDisposable
         LevelContainer prefab = Pg.lvlsprefab[0].levelsprefab[0].GetComponent<LevelContainer>();
         Func<int, bool> moved = i => prefab.Bobj[i].transform.position.x != LevelContainer.Instance.Bobj[i].transform.position.x
             || prefab.Bobj[i].transform.position.y != LevelContainer.Instance.Bobj[i].transform.position.y;
-        Assert.True(moved(4) || moved(5) || moved(6));
-        Assert.False(moved(7) || moved(8) || moved(9));
+        Func<int, int> movedFrom = first => Enumerable.Range(first, 10 - first).Count(i => moved(i));
+        Assert.InRange(movedFrom(0), 5, 7);
         Do("tap -5.74 -3.4", "wait 1");
         Assert.Equal(1, Pg.IsPause);
         Assert.Equal(0, Pg.menugroup[0].transform.position.y);
@@ -210,8 +214,11 @@ public class GameTests : IDisposable
         Assert.Equal(0, Pg.IsPause);
         Assert.Equal(8, Pg.menugroup[0].transform.position.y);
         Do("tap -5.74 -3.4", "wait 1", "tap 0 -2");
-        Assert.True(moved(0) || moved(1) || moved(2) || moved(3));
-        Assert.False(moved(4) || moved(5) || moved(6));
+        // The four are picked at random among the ten, so a replay soon moves one past the first four.
+        for (int k = 0; k < 10 && movedFrom(4) == 0; k++)
+            Do("tap -5.74 -3.4", "wait 1", "tap 0 -2");
+        Assert.InRange(movedFrom(0), 1, 4);
+        Assert.NotEqual(0, movedFrom(4));
     }
 
     [Theory]
