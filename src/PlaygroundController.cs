@@ -246,8 +246,8 @@ public class PlaygroundController : BaseController
         Vector2 admobxy = AdmobAd.Instance().GetAdSizeInPixels(AdmobAd.BannerAdType.Universal_Banner_320x50);
         // Banner pixel size turned into world units by the screen-to-world ratio, measured back
         // from the right and top edges.
-        myadmobpos.x = ((float)(screenmaxpos.x - (screenmaxwh.x * (admobxy.x / Screen.width))));
-        myadmobpos.y = ((float)(screenmaxpos.y - (screenmaxwh.y * (admobxy.y / Screen.height))));
+        myadmobpos.x = screenmaxpos.x - (screenmaxwh.x * (admobxy.x / Screen.width));
+        myadmobpos.y = screenmaxpos.y - (screenmaxwh.y * (admobxy.y / Screen.height));
         zoomgroup[0].transform.localPosition = new Vector3(0, 0, zoomgroup[0].transform.localPosition.z);
         zoomgroup[1].transform.localPosition = new Vector3(0, 0, zoomgroup[1].transform.localPosition.z);
         zoomgroup[2].transform.localPosition = new Vector3(0, 0, zoomgroup[2].transform.localPosition.z);
@@ -300,7 +300,7 @@ public class PlaygroundController : BaseController
         zoomgroup[0].SetActive(false);
         menugroup[3].SetActive(true);
         menugroup[1].SetActive(false);
-        menugroup[0].transform.DOMoveY((0f), 1f).OnComplete(() =>
+        menugroup[0].transform.DOMoveY(0f, 1f).OnComplete(() =>
         {
             menulinegroup[3].GetComponent<Collider2D>().enabled = true;
         });
@@ -312,7 +312,7 @@ public class PlaygroundController : BaseController
     public void HideMenu()
     {
         menulinegroup[3].GetComponent<Collider2D>().enabled = false;
-        menugroup[0].transform.DOMoveY((8f), 0.3f).OnComplete(() =>
+        menugroup[0].transform.DOMoveY(8f, 0.3f).OnComplete(() =>
         {
             levelgroup[1].transform.FindChild("LevelFon").GetComponent<Collider2D>().enabled = true;
             menulinegroup[3].GetComponent<Collider2D>().enabled = true;
@@ -454,13 +454,13 @@ public class PlaygroundController : BaseController
         zoomgroup[0].SetActive(false);
         menugroup[3].SetActive(false);
         menugroup[1].SetActive(true);
-        menugroup[0].transform.DOMoveY((-0.3f), 0.4f).SetEase(Ease.Linear).OnComplete(() =>
+        menugroup[0].transform.DOMoveY(-0.3f, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
         {
-            menugroup[0].transform.DOMoveY((0.1f), 0.2f).SetEase(Ease.Linear).OnComplete(() =>
+            menugroup[0].transform.DOMoveY(0.1f, 0.2f).SetEase(Ease.Linear).OnComplete(() =>
             {
-                menugroup[0].transform.DOMoveY((0), 0.1f).SetEase(Ease.Linear).OnComplete(() =>
+                menugroup[0].transform.DOMoveY(0, 0.1f).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    int nsec = (int)System.Math.Floor(mycurrenttime / 1);
+                    int nsec = (int)System.Math.Floor(mycurrenttime);
                     if (nsec < 300)
                     {
                         if (nsec < 120)
@@ -503,8 +503,6 @@ public class PlaygroundController : BaseController
                         SCSelectLvl.Instance.LevelProgress.RemoveAt(LevelChoice - 1);
                         SCSelectLvl.Instance.LevelProgress.Insert(LevelChoice - 1, SCSelectLvl.Instance.mlit);
                     }
-                    else
-                        CurrentScore = CurrentScore;
                     SCSelectLvl.Instance.MySaveLevelData();
 
 
