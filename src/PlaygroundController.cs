@@ -168,8 +168,8 @@ public class PlaygroundController : BaseController
     /// </summary>
     protected void SetZoomPos()
     {
-        Vector2 nnpos;
-        Vector2 ntpos;
+        Vector2 campos;
+        Vector2 maskpos;
         float xk=0.0f;
         float yk=0.0f;
 
@@ -190,20 +190,20 @@ public class PlaygroundController : BaseController
             if (newrect.x >= 1 - zoomgroup[1].GetComponent<Camera>().rect.width)
             {
                 newrect.x = 1 - zoomgroup[1].GetComponent<Camera>().rect.width;
-                nnpos.x = -(maxxycam.x * xk);
-                ntpos.x = (maskxypos.x * xk);
+                campos.x = -(maxxycam.x * xk);
+                maskpos.x = (maskxypos.x * xk);
             }
             else
             {
-                nnpos.x = 0;
-                ntpos.x = 0;
+                campos.x = 0;
+                maskpos.x = 0;
             }
         }
         else
         {
             newrect.x = 0;
-            nnpos.x = maxxycam.x * xk;
-            ntpos.x = -(maskxypos.x * xk);
+            campos.x = maxxycam.x * xk;
+            maskpos.x = -(maskxypos.x * xk);
         }
 
         if (newrect.y > 0)
@@ -211,23 +211,23 @@ public class PlaygroundController : BaseController
             if (newrect.y >= 1 - zoomgroup[1].GetComponent<Camera>().rect.height)
             {
                 newrect.y = 1 - zoomgroup[1].GetComponent<Camera>().rect.height;
-                nnpos.y = -(maxxycam.y * yk);
-                ntpos.y = (maskxypos.y * yk);
+                campos.y = -(maxxycam.y * yk);
+                maskpos.y = (maskxypos.y * yk);
             }
             else
             {
-                nnpos.y = 0;
-                ntpos.y = 0;
+                campos.y = 0;
+                maskpos.y = 0;
             }
         }
         else
         {
             newrect.y = 0;
-            nnpos.y = maxxycam.y * yk;
-            ntpos.y = -(maskxypos.y * yk);
+            campos.y = maxxycam.y * yk;
+            maskpos.y = -(maskxypos.y * yk);
         }
-        zoomgroup[1].transform.localPosition = new Vector3(nnpos.x, nnpos.y, zoomgroup[1].transform.localPosition.z);
-        zoomgroup[2].transform.localPosition = new Vector3(ntpos.x, ntpos.y, zoomgroup[2].transform.localPosition.z);
+        zoomgroup[1].transform.localPosition = new Vector3(campos.x, campos.y, zoomgroup[1].transform.localPosition.z);
+        zoomgroup[2].transform.localPosition = new Vector3(maskpos.x, maskpos.y, zoomgroup[2].transform.localPosition.z);
         zoomgroup[1].GetComponent<Camera>().rect = new Rect(newrect.x, newrect.y, zoomgroup[1].GetComponent<Camera>().rect.width, zoomgroup[1].GetComponent<Camera>().rect.height);
         zoomgroup[3].transform.position = new Vector3(zoomgroup[0].transform.position.x, zoomgroup[0].transform.position.y, zoomgroup[3].transform.position.z);
         FlashLightRotate();
@@ -358,11 +358,11 @@ public class PlaygroundController : BaseController
         }
     }
 
-    void UpdSc(int nn, string ucss)
+    void UpdSc(int step, string text)
     {
-        DOVirtual.DelayedCall(nn * 0.005f, () =>
+        DOVirtual.DelayedCall(step * 0.005f, () =>
             {
-                menulinegroup[7].GetComponent<UnityEngine.UI.Text>().text = ucss;
+                menulinegroup[7].GetComponent<UnityEngine.UI.Text>().text = text;
             });
     }
 
@@ -573,19 +573,19 @@ public class PlaygroundController : BaseController
     /// <summary>
     /// Randomly picks targets among the first ten and shifts each by up to ±2.1 units on both axes.
     /// </summary>
-    private void ObjPosRandom(int rnd)
+    private void ObjPosRandom(int count)
     {
         Vector3 objnewpos;
-        int x, rx, index_chk;
-        index_chk = 0;
+        int x, rx, moved;
+        moved = 0;
         for (int i = 0; i < 10; i++)
         {
-            if (index_chk < rnd)
+            if (moved < count)
             {
                 rx = UnityEngine.Random.Range(0, 2);
-                if ((rx == 1) || ((i - index_chk) >= 10 - rnd))
+                if ((rx == 1) || ((i - moved) >= 10 - count))
                 {
-                    index_chk += 1;
+                    moved += 1;
                     objnewpos = Vector3.zero;
                     x = UnityEngine.Random.Range(-21, 21);
                     objnewpos.x = LevelContainer.Instance.Bobj[i].transform.position.x + (x * 0.1f);

@@ -33,12 +33,12 @@ public class ZoomMove : InputBase
 
             // Tolerance in world units; a release within 0.05 of the press on both axes still
             // counts as a tap.
-            float offsetmagin = 0.05f; // бывала проблема с отскоком
+            float offsetmargin = 0.05f; // бывала проблема с отскоком
 
             InputManager.Instance.RemoveFocus(GetComponent<InputBase>());
 
 			if (curr_time_touch < 0.5f && PlaygroundController.Instance.IsPause == 0
-                && System.Math.Abs(StartPos.x - point.x) < offsetmagin && System.Math.Abs(StartPos.y - point.y) < offsetmagin)
+                && System.Math.Abs(StartPos.x - point.x) < offsetmargin && System.Math.Abs(StartPos.y - point.y) < offsetmargin)
             {
                 // Replays a full press and release on ZoomClick so its focus check passes and the
                 // zoom starts at the lens position.
