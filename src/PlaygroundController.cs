@@ -346,13 +346,11 @@ public class PlaygroundController : BaseController
     /// </summary>
     protected void UpdateScore()
     {
-        string nstr;
         if (CurrentScore > LastScore)
         {
             for (int i = LastScore; i <= CurrentScore; i++)
             {
-                nstr = "" + i;
-                UpdSc(i - LastScore, nstr);
+                UpdSc(i - LastScore, "" + i);
             }
             LastScore = CurrentScore;
         }

@@ -39,8 +39,7 @@ public class SCSelectLvl : BaseController
     private string GetProgressFilePath()
     {
         // The file name includes MyTypeGame, so each mode keeps its own progress.
-        string progressFilePath = Application.persistentDataPath + PathSeparator + ProgressFileName + PlaygroundController.Instance.MyTypeGame + json_ext;
-        return progressFilePath;
+        return Application.persistentDataPath + PathSeparator + ProgressFileName + PlaygroundController.Instance.MyTypeGame + json_ext;
     }
 
     private bool MyLoadLevelData()
