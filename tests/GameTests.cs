@@ -157,8 +157,9 @@ public class GameTests : IDisposable
         Do(Cmd("drag", 0, 1.2f, t.x, 1.2f + t.y), Cmd("tap", t.x, t.y), "wait 0.5");
         Assert.Equal(1, Camera.main.orthographicSize, 3);
         Assert.True(LevelContainer.Instance.Sobj[9].activeSelf);
-        // A target scattered within the radius of target 9 is found with it.
-        int near = LevelContainer.Instance.Bobj.Count(o => Math.Pow(o.transform.position.x - t.x, 2) + Math.Pow(o.transform.position.y - t.y, 2) <= 0.25);
+        // A target scattered within the find radius of the lens is found with target 9.
+        float r = LevelContainer.Instance.radius;
+        int near = LevelContainer.Instance.Bobj.Count(o => (o.transform.position.x - Lens.x) * (o.transform.position.x - Lens.x) + (o.transform.position.y - Lens.y) * (o.transform.position.y - Lens.y) <= r * r);
         Do("wait 1");
         Assert.False(LevelContainer.Instance.Sobj[9].activeSelf);
         Assert.Equal(near, Pg.LastFindObj);
